@@ -156,12 +156,10 @@ public class KTPlayer : MonoBehaviour {
     }
     
     if (runningSource) {
-      // This adds a new looping AudioSource component on each call rather than changing the volume
-      // of the current one.
       if (volume == 0) {
-        runningSource = GetAudioSource(runningClip, 0, true);
+        runningSource.volume = 0;
       } else {
-        runningSource = GetAudioSource(runningClip, 0.04f, true);
+        runningSource.volume = 0.04f;
       }
     }
   }
@@ -174,6 +172,8 @@ public class KTPlayer : MonoBehaviour {
     
     Look();
     RotateOnSlope();
+    CheckLimits();
+    CheckForEnemies();
 
     if (canFly || canChangeModelPosForSwim) {
       // Eases the model toward the target height set by SetGroundedPos, SetFlyingPos or
@@ -449,9 +449,11 @@ public class KTPlayer : MonoBehaviour {
     }
 
   private void IncreaseDrag () {
+    myRigidBody.drag = 10f;
   }
 
   private void DecreaseDrag () {
+    myRigidBody.drag = 0f;
   }
   
   private void RotateOnSlope () {
@@ -696,10 +698,8 @@ public class KTPlayer : MonoBehaviour {
       myRigidBody.velocity = myRigidBody.velocity / 2f;
       
       StartCoroutine(GoToIdle(delayTime * 0.83f, true));
+      Invoke("ReleaseBall", delayTime * 0.3f);
     }
-    // Runs even when the attack was refused; then delayTime is negative and the ball is released
-    // without delay.
-    Invoke("ReleaseBall", delayTime * 0.3f);
   }
   
   public void ApplyInvincibility () {

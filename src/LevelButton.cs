@@ -10,10 +10,13 @@ public class LevelButton : MonoBehaviour {
 	void Start () {}
   
   /// <summary>
-  /// Stars are accepted but not shown.
+  /// Shows the first stars of starSprites and hides the rest.
   /// </summary>
   public void Init (int levelNumber, bool isUnlocked, int stars) {
     numberLabel.text = levelNumber.ToString();
     lockSprite.gameObject.SetActive(!isUnlocked);
+    for (int i = 0; i < starSprites.Length; i++) {
+      starSprites[i].gameObject.SetActive(i < stars);
+    }
   }
 }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CaveArea : MonoBehaviour {
+  public void EnableFogEffect (bool enable) {
+    RenderSettings.fog = enable;
+  }
+}

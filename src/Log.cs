@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Log : MonoBehaviour {
+  public void Touch () {
+    GameController.SharedController().soundManager.PlayLogTouchSound();
+  }
+}
