@@ -115,7 +115,7 @@ public static class Game {
   public static string Status () {
     GameController game = GameController.SharedController();
     if (!game) {
-      return string.Format(CultureInfo.InvariantCulture, "t={0:F2} splash", Time.time);
+      return string.Format(CultureInfo.InvariantCulture, "t={0:F2} loading", Time.time);
     }
     Animation animation = game.player.model.GetComponent<Animation>();
     AudioSource music = Camera.main.gameObject.GetComponents<AudioSource>().FirstOrDefault(s => s.loop && s.isPlaying && s.clip != game.soundManager.drinkClip);
