@@ -706,6 +706,7 @@ public class KTPlayer : MonoBehaviour {
     isInvincible = true;
     // Lasts 4 seconds plus half a second per magic point, truncated, e.g. 5 points give 6 seconds.
     int delayTime = (int)(4 + Controller.GetMagicPoints() * 0.5f);
+    CancelInvoke("TurnOffInvincibility");
     Invoke("TurnOffInvincibility", delayTime);
     GameController.SharedController().effectsHandler.ShowFloorEffect();
     GameController.SharedController().soundManager.PlayInvincibilitySound();
@@ -772,8 +773,7 @@ public class KTPlayer : MonoBehaviour {
     if (targetEnemy != null) {
       helpState = Constants.HelpState.kHelpOn;
       float[] hPositions = new float[familyMembers.Length];
-      Vector3[] hDirections = new Vector3[familyMembers.Length];
-      // The four fixed directions need at least four family members, or these writes throw.
+      Vector3[] hDirections = new Vector3[System.Math.Max(familyMembers.Length, 4)];
       hDirections[0] = Vector3.left;
       hDirections[1] = Vector3.forward;
       hDirections[2] = Vector3.right;
@@ -792,6 +792,10 @@ public class KTPlayer : MonoBehaviour {
       int noHelpCount = 0;
       bool hasHelped = false;
       for (int i = 0; i < familyMembers.Length; i++) {
+        if (!familyMembers[i]) {
+          noHelpCount++;
+          continue;
+        }
         bool result = familyMembers[i].Help(1f, hDirections[i], targetEnemy.transform);
         if (!result) {
           noHelpCount++;
@@ -803,7 +807,7 @@ public class KTPlayer : MonoBehaviour {
       
       if (hasHelped) {
         helpState = Constants.HelpState.kHelpOn;
-      } else if (noHelpCount == 4) {
+      } else if (noHelpCount == familyMembers.Length) {
         helpState = Constants.HelpState.kHelpNoFamily;
       } else {
         helpState = Constants.HelpState.kHelpOn;

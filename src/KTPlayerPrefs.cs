@@ -49,9 +49,13 @@ public static class KTPlayerPrefs {
 
   static string GetKey (string key) {
     string hashedKey = string.Empty;
-    // The key's hash is prefixed to the key; string hashes can differ between runtimes, which
-    // would make stored entries unreachable.
-    hashedKey = string.Empty + key.GetHashCode() + key;
+    // The key's hash is prefixed to the key; it is worked out here, as string.GetHashCode differs
+    // between runtimes and runs, which would make stored entries unreachable.
+    int keyHash = 0;
+    foreach (char c in key) {
+      keyHash = keyHash * 31 + c;
+    }
+    hashedKey = string.Empty + keyHash + key;
     return hashedKey;
   }
 

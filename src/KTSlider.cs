@@ -30,6 +30,8 @@ public class KTSlider : MonoBehaviour {
     slider.minValue = 0;
     slider.maxValue = val;
     slider.value = val;
+    hasCalledEmptyDelegate = false;
+    hasCalledLessThan20Delegate = false;
   }
   
   public void DecrementSliderValue (float val) {

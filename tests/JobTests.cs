@@ -114,6 +114,12 @@ public class JobTests {
   public void FamilyHelpsAgainstANearEnemyOnly () {
     Assert.Contains("kHelpNoEnemy", Game.Command("family"));
     Do("walk 0 4", "wait 1", "stop");
+    FamilyMember[] family = Player.familyMembers;
+    family[0].gameObject.SetActive(false);
+    Player.familyMembers = new[] { family[0], null };
+    Assert.Contains("kHelpNoFamily", Game.Command("family"));
+    family[0].gameObject.SetActive(true);
+    Player.familyMembers = family;
     Assert.Contains("kHelpOn", Game.Command("family"));
     Assert.All(Player.familyMembers, m => Assert.True(m.IsHelping));
     Do("wait 1.1");

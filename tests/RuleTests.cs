@@ -13,7 +13,9 @@ public class RuleTests {
   public void PlayerPrefsKeepIntsAndReadMalformedValuesAsZero () {
     KTPlayerPrefs.SetInt("Gold", 42);
     Assert.Equal(42, KTPlayerPrefs.GetInt("Gold"));
-    string storedKey = "Gold".GetHashCode() + "Gold";
+    // The same key name in every run and runtime.
+    string storedKey = "2225280Gold";
+    Assert.Equal("42$42", PlayerPrefs.GetString(storedKey));
     PlayerPrefs.SetString(storedKey, "42");
     Assert.Equal(0, KTPlayerPrefs.GetInt("Gold"));
     PlayerPrefs.SetString(storedKey, "7$abc");
@@ -44,6 +46,9 @@ public class RuleTests {
     bar.DecrementSliderValue(0.1f);
     Assert.Equal(1, empty);
     Assert.Equal(0f, bar.GetComponent<Slider>().value);
+    bar.Init(1);
+    bar.DecrementSliderValue(1);
+    Assert.Equal(2, empty);
   }
 
   [Fact]
