@@ -14,7 +14,7 @@ public class EnemyGenerator : MonoBehaviour {
 
   public void GenerateEnemies () {
     foreach (Transform point in CurrentPoints()) {
-      Enemy enemy = (Enemy) Instantiate(enemyPrefab);
+      Enemy enemy = Instantiate(enemyPrefab);
       enemy.transform.position = point.position;
       enemies.Add(enemy);
     }

@@ -523,7 +523,7 @@ public class KTPlayer : MonoBehaviour {
   }
   
   private void ReleaseBall () {
-    Fireball tempBall = (Fireball) Instantiate(fireballPrefab);
+    Fireball tempBall = Instantiate(fireballPrefab);
     tempBall.transform.parent = throwHandTransform;
     tempBall.transform.localPosition = new Vector3(0, 0, 0);
     tempBall.Throw(myTransform, damageValue);

@@ -42,8 +42,8 @@ namespace UnityEngine {
     /// Copies the original's GameObject, with its components and their field values, into the scene;
     /// returns the copy of the original.
     /// </summary>
-    public static Object Instantiate (Object original) {
-      GameObject source = original as GameObject ?? ((Component)original).gameObject;
+    public static T Instantiate<T> (T original) where T : Object {
+      GameObject source = original as GameObject ?? (original as Component).gameObject;
       GameObject copy = (GameObject)source.MemberwiseClone();
       copy.name += "(Clone)";
       copy.components = new List<Component>();
@@ -58,7 +58,7 @@ namespace UnityEngine {
       copy.transform = copy.GetComponent<Transform>();
       copy.transform.parent = null;
       Engine.scene.Add(copy);
-      return original is GameObject ? copy : copy.components[source.components.IndexOf((Component)original)];
+      return (T)(original is GameObject ? copy : (Object)copy.components[source.components.IndexOf(original as Component)]);
     }
 
     public static T[] FindObjectsOfType<T> () {
