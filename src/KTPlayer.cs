@@ -569,7 +569,7 @@ public class KTPlayer : MonoBehaviour {
       // Turning and forward speed scale with stat speed and body size, e.g. speed 10 at scale 1.0
       // gives 0.4 and 0.65 times the joystick.
       movingVec.x *= Controller.GetSpeed() * myScale * 0.040f;
-      movingVec.y *= Controller.GetSpeed() * myScale * (0.065f) * speedMultiplier;
+      movingVec.y *= Controller.GetSpeed() * myScale * 0.065f * speedMultiplier;
 
       if (isHowling) {
         currentState = Constants.PlayerState.kPlayerIdle;
@@ -587,11 +587,11 @@ public class KTPlayer : MonoBehaviour {
   }
   
   public void BecomeIdle (bool isForcing = false) {
-    int extraAnim = Constants.AnimConst.ANIM_IDLE;
+    int idleAnim = Constants.AnimConst.ANIM_IDLE;
     if (isDrinking) {
-      extraAnim = Constants.AnimConst.ANIM_DRINK_IDLE;
+      idleAnim = Constants.AnimConst.ANIM_DRINK_IDLE;
     }
-    SetStateAndAnim(Constants.PlayerState.kPlayerIdle, extraAnim, isForcing);
+    SetStateAndAnim(Constants.PlayerState.kPlayerIdle, idleAnim, isForcing);
     StopRunningSound();
     IncreaseDrag();
     SetGroundedPos();
@@ -603,13 +603,13 @@ public class KTPlayer : MonoBehaviour {
     // animation.
     Controller.SetPlayerAttackType();
 
-    int plateAnim = Constants.AnimConst.ANIM_MAGIC;
+    int attackAnim = Constants.AnimConst.ANIM_MAGIC;
     if (attackType == 1) {
-      plateAnim = Constants.AnimConst.ANIM_ATTACK;
+      attackAnim = Constants.AnimConst.ANIM_ATTACK;
     }
     
     // A refused state change returns -1, so the negative delay skips the whole attack.
-    float delayTime = SetStateAndAnim(Constants.PlayerState.kPlayerAttacking, plateAnim) / attackAnimSpeed;
+    float delayTime = SetStateAndAnim(Constants.PlayerState.kPlayerAttacking, attackAnim) / attackAnimSpeed;
     if (delayTime >= 0) {
       StopRunningSound();
       IncreaseDrag();
@@ -624,8 +624,7 @@ public class KTPlayer : MonoBehaviour {
         if (enemyHolder[i].gameObject.GetComponent<Enemy>()) {
           Enemy tempEnemy = enemyHolder[i].gameObject.GetComponent<Enemy>();
           if (tempEnemy.State != Constants.EnemyState.kEnemyDead) {
-            int damageToApply = damageValue;
-            tempEnemy.ApplyDamage(damageToApply);
+            tempEnemy.ApplyDamage(damageValue);
           }
         }
       }
@@ -685,12 +684,12 @@ public class KTPlayer : MonoBehaviour {
     int attackType = Controller.GetPlayerAttackType();
     Controller.SetPlayerAttackType();
 
-    int plateAnim = Constants.AnimConst.ANIM_MAGIC;
+    int attackAnim = Constants.AnimConst.ANIM_MAGIC;
     if (attackType == 1) {
-      plateAnim = Constants.AnimConst.ANIM_ATTACK;
+      attackAnim = Constants.AnimConst.ANIM_ATTACK;
     }
     
-    float delayTime = SetStateAndAnim(Constants.PlayerState.kPlayerAttacking, plateAnim) / attackAnimSpeed;
+    float delayTime = SetStateAndAnim(Constants.PlayerState.kPlayerAttacking, attackAnim) / attackAnimSpeed;
     if (delayTime >= 0) {
       StopRunningSound();
       IncreaseDrag();
@@ -714,7 +713,7 @@ public class KTPlayer : MonoBehaviour {
   
   public void ApplyHealing () {
     GameController.SharedController().effectsHandler.ShowHeartEffect();
-    float healValue = (Controller.GetMagicPoints() * 1f) / (10f);
+    float healValue = Controller.GetMagicPoints() / 10f;
     // Heals 0.3 plus a tenth per magic point, e.g. 5 points give 0.8.
     float finalHealVal = 0.3f + healValue;
     GameController.SharedController().HealPlayer(finalHealVal);
@@ -725,14 +724,14 @@ public class KTPlayer : MonoBehaviour {
     
     // Example: damage 100 with 4 magic points deals 100 hits to every live enemy in twice the
     // attack radius.
-    int val = (int)(damageValue * Controller.GetMagicPoints() * 0.25f);
+    int thunderboltDamage = (int)(damageValue * Controller.GetMagicPoints() * 0.25f);
     Collider[] enemyHolder = Physics.OverlapSphere(GetComponent<Collider>().bounds.center, 
       attackRadius * 2f, enemyLayer.value);
     for(int i = 0; i < enemyHolder.Length; i++) {
       if (enemyHolder[i].gameObject.GetComponent<Enemy>()) {
         Enemy tempEnemy = enemyHolder[i].gameObject.GetComponent<Enemy>();
         if (tempEnemy.State != Constants.EnemyState.kEnemyDead) {
-          tempEnemy.ApplyDamage(val);
+          tempEnemy.ApplyDamage(thunderboltDamage);
         }
       }
     }
@@ -772,19 +771,19 @@ public class KTPlayer : MonoBehaviour {
     
     if (targetEnemy != null) {
       helpState = Constants.HelpState.kHelpOn;
-      float[] hPositions = new float[familyMembers.Length];
-      Vector3[] hDirections = new Vector3[System.Math.Max(familyMembers.Length, 4)];
-      hDirections[0] = Vector3.left;
-      hDirections[1] = Vector3.forward;
-      hDirections[2] = Vector3.right;
-      hDirections[3] = Vector3.back;
+      float[] helpPositions = new float[familyMembers.Length];
+      Vector3[] helpDirections = new Vector3[System.Math.Max(familyMembers.Length, 4)];
+      helpDirections[0] = Vector3.left;
+      helpDirections[1] = Vector3.forward;
+      helpDirections[2] = Vector3.right;
+      helpDirections[3] = Vector3.back;
       float tempMag = -3f;
       // Offsets step by 1.5 from -3 and skip zero at the midpoint, e.g. four members get -3, -1.5,
       // 1.5, 3.
-      for (int i = 0; i < hPositions.Length; i++) {
-        hPositions[i] = tempMag;
+      for (int i = 0; i < helpPositions.Length; i++) {
+        helpPositions[i] = tempMag;
         tempMag += 1.5f;
-        if (i == (hPositions.Length / 2) - 1) {
+        if (i == (helpPositions.Length / 2) - 1) {
           tempMag += 1.5f;
         }
       }
@@ -796,7 +795,7 @@ public class KTPlayer : MonoBehaviour {
           noHelpCount++;
           continue;
         }
-        bool result = familyMembers[i].Help(1f, hDirections[i], targetEnemy.transform);
+        bool result = familyMembers[i].Help(1f, helpDirections[i], targetEnemy.transform);
         if (!result) {
           noHelpCount++;
         }
