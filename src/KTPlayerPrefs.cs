@@ -32,12 +32,11 @@ public static class KTPlayerPrefs {
     string fetchedVal = PlayerPrefs.GetString(GetKey(key));
     if (fetchedVal != null) {
       string[] separator = {"$"};
-      string[] nestedArr = fetchedVal.Split(separator,System.StringSplitOptions.None);
-      if (nestedArr.Length > 1) {
-        string realVal = nestedArr[1];
-        int tempVal = 0;
-        int.TryParse(realVal, out tempVal);
-        return tempVal;
+      string[] parts = fetchedVal.Split(separator,System.StringSplitOptions.None);
+      if (parts.Length > 1) {
+        int value = 0;
+        int.TryParse(parts[1], out value);
+        return value;
       } else {
         return 0;
       }
@@ -48,20 +47,16 @@ public static class KTPlayerPrefs {
 
 
   static string GetKey (string key) {
-    string hashedKey = string.Empty;
     // The key's hash is prefixed to the key; it is worked out here, as string.GetHashCode differs
     // between runtimes and runs, which would make stored entries unreachable.
     int keyHash = 0;
     foreach (char c in key) {
       keyHash = keyHash * 31 + c;
     }
-    hashedKey = string.Empty + keyHash + key;
-    return hashedKey;
+    return keyHash + key;
   }
 
   static string GetValue (int val) {
-    string hashedVal = string.Empty;
-    hashedVal = string.Empty + string.Empty + val.GetHashCode() + "$" + val;
-    return hashedVal;
+    return val.GetHashCode() + "$" + val;
   }
 }
