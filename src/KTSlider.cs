@@ -66,8 +66,7 @@ public class KTSlider : MonoBehaviour {
   public void IncrementCurrentHealth (float healVal) {
     // Heals in proportion to current value, e.g. 0.5 with 0.8 adds 0.4; at zero nothing is
     // restored.
-    float val = slider.value * healVal;
-    IncrementSliderValue(val);
+    IncrementSliderValue(slider.value * healVal);
   }
   
   public void Refill () {

@@ -91,16 +91,16 @@ public class Task : MonoBehaviour {
 					Controller.CompleteMiniTask(taskNumber, miniTaskNumber);
 					HideMapIcon();
 					//Check if main task is completed
-					bool allMiniTaksCompleted = true;
+					bool allMiniTasksCompleted = true;
 					// Sub-quests are numbered 1 to maxMiniTasks; the main task completes only when
 					// every one of them is done, e.g. with 4, sub-quests 1, 2, 3 and 4.
 					for(int i=1; i<= maxMiniTasks; i++){
 						if(!Controller.IsMiniTaskCompleted(taskNumber, i)){
-							allMiniTaksCompleted = false;
+							allMiniTasksCompleted = false;
 							break;
 						}
 					}
-					if(allMiniTaksCompleted){
+					if(allMiniTasksCompleted){
 						if(canPlaySound){
 							GameController.SharedController().soundManager.PlayTaskSound(taskClip);
 						}
